@@ -1,3 +1,4 @@
+using Brimeto.Utils;
 using Newtonsoft.Json.Linq;
 using PropertyChanged;
 using System;
