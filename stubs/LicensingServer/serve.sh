@@ -9,8 +9,10 @@ export LICENSING_PORT=${LICENSING_PORT:-5443}
 export LICENSING_STATE=${LICENSING_STATE:-$server_dir/state}
 export LICENSING_OUTBOX=$LICENSING_STATE/outbox
 mkdir -p "$LICENSING_OUTBOX"
+# cert-sync keeps one certificate per subject: a subject of its own lets this one replace another
+# clone's.
 if [ ! -f "$LICENSING_STATE/cert.pem" ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj /CN=localhost -addext subjectAltName=DNS:localhost \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=localhost/OU=$(date +%s%N)" -addext subjectAltName=DNS:localhost \
     -keyout "$LICENSING_STATE/key.pem" -out "$LICENSING_STATE/cert.pem" 2>/dev/null || exit 1
 fi
 cert-sync --quiet --user "$LICENSING_STATE/cert.pem" || exit 1
