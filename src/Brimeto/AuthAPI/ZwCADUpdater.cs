@@ -41,6 +41,7 @@ namespace Brimeto.AuthAPI
                     {
                         var ZwCADLocaleKeys = ZwCADVariantKeys.OpenSubKey(regPathZwcadLocale);
                         if (ZwCADLocaleKeys == null) { continue; }
+                        ZwCADLocaleKeys.Close();
 
                         // The path is rebuilt with forward slashes in the same form as
                         // regPathZwCAD so it can be handed back to RegistryHelper.GetRegistryKey.
@@ -52,7 +53,9 @@ namespace Brimeto.AuthAPI
 
                         returnVersions.Add(version);
                     }
+                    ZwCADVariantKeys.Close();
                 }
+                ZwCADKeys.Close();
             }
 
             return returnVersions;
@@ -93,12 +96,13 @@ namespace Brimeto.AuthAPI
                     var filePath = Path.Combine(bundleDir, "Contents", "Windows", $"zwcad{version.Item1}", moduleDll);
 
                     // Versions with no matching build in the bundle are left unregistered.
-                    if (!File.Exists(filePath)) { continue; }
+                    if (!File.Exists(filePath)) { appKey.Close(); continue; }
 
                     appKey.SetValue("LOADCTRLS", 2, RegistryValueKind.DWord);
                     appKey.SetValue("MANAGED", 1, RegistryValueKind.DWord);
                     appKey.SetValue("DESCRIPTION", fullModuleName, RegistryValueKind.String);
                     appKey.SetValue("LOADER", filePath, RegistryValueKind.String);
+                    appKey.Close();
                 }
             }            
         }
