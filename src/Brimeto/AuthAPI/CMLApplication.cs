@@ -586,8 +586,9 @@ namespace Brimeto.AuthAPI
                 this.InstallInformation = new AppInstallInformation(this.Uuid, this.Name);
 
             // MutableUrls is changed in place and Urls wraps that same instance, so the Urls
-            // setter never fires. Binding consumers are told here instead.
+            // setter never fires. Binding consumers are told here instead, of LogoUrl too.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Urls)));
+            OnPropertyChanged(nameof(LogoUrl));
         }
 
         #region CONFIGS
@@ -664,26 +665,34 @@ namespace Brimeto.AuthAPI
                 // The archive goes to a fresh temp file, so concurrent downloads do not overwrite
                 // each other.
                 string downloadPath = System.IO.Path.GetTempFileName();
-                Logger.Debug("Downloading Config {ConfigName} [{ConfigVersion}]", name, version);
-                await wc.DownloadFileTaskAsync(url, downloadPath);
-                Logger.Debug("Downloaded Config {ConfigName} [{ConfigVersion}]", name, version);
-                var destination = SpecificAppConfigFolder(name);
-                // The destination is cleared, whether it is a folder or a stray file, because
-                // extraction into a folder that already holds the same files would fail.
-                if (System.IO.Directory.Exists(destination))
-                    System.IO.Directory.Delete(destination, true);
-                if (System.IO.File.Exists(destination))
-                    System.IO.File.Delete(destination);
-                System.IO.Directory.CreateDirectory(destination);
+                try
+                {
+                    Logger.Debug("Downloading Config {ConfigName} [{ConfigVersion}]", name, version);
+                    await wc.DownloadFileTaskAsync(url, downloadPath);
+                    Logger.Debug("Downloaded Config {ConfigName} [{ConfigVersion}]", name, version);
+                    var destination = SpecificAppConfigFolder(name);
+                    // The destination is cleared, whether it is a folder or a stray file, because
+                    // extraction into a folder that already holds the same files would fail.
+                    if (System.IO.Directory.Exists(destination))
+                        System.IO.Directory.Delete(destination, true);
+                    if (System.IO.File.Exists(destination))
+                        System.IO.File.Delete(destination);
+                    System.IO.Directory.CreateDirectory(destination);
 
-                Logger.Debug("Extracting Config {ConfigName} [{ConfigVersion}]", name, version);
-                ZipFile.ExtractToDirectory(downloadPath, destination);
-                Logger.Debug("Extracted Config {ConfigName} [{ConfigVersion}]", name, version);
-                // The version file is written only after extraction succeeds. ReadLocalConfigs
-                // lists a config only if its version file exists, so a failed install is not
-                // reported as present.
-                System.IO.File.WriteAllText(SpecificAppConfigVersionFile(name), version);
-                Logger.Debug("Wrote Config Version{ConfigName} [{ConfigVersion}]", name, version);
+                    Logger.Debug("Extracting Config {ConfigName} [{ConfigVersion}]", name, version);
+                    ZipFile.ExtractToDirectory(downloadPath, destination);
+                    Logger.Debug("Extracted Config {ConfigName} [{ConfigVersion}]", name, version);
+                    // The version file is written only after extraction succeeds. ReadLocalConfigs
+                    // lists a config only if its version file exists, so a failed install is not
+                    // reported as present.
+                    System.IO.File.WriteAllText(SpecificAppConfigVersionFile(name), version);
+                    Logger.Debug("Wrote Config Version{ConfigName} [{ConfigVersion}]", name, version);
+                }
+                finally
+                {
+                    // The archive is only needed until it is extracted.
+                    System.IO.File.Delete(downloadPath);
+                }
             }
         }
 
