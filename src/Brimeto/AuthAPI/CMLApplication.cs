@@ -586,7 +586,8 @@ namespace Brimeto.AuthAPI
                 this.InstallInformation = new AppInstallInformation(this.Uuid, this.Name);
 
             // MutableUrls is changed in place and Urls wraps that same instance, so the Urls
-            // setter never fires. Binding consumers are told here instead, of LogoUrl too.
+            // setter never fires. Binding consumers are told here instead, of Urls and of LogoUrl,
+            // which is read from it.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Urls)));
             OnPropertyChanged(nameof(LogoUrl));
         }
