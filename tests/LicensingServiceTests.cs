@@ -50,9 +50,10 @@ namespace Brimeto.AuthAPI.Tests
         {
             await SignIn();
             CMLApplication free = Status.AppFromUUID(FreeApp, false);
-            Task update = Status.Update();
-            Assert.True(Status.IsBusy);
-            await update;
+            bool busyMeanwhile = false;
+            free.PropertyChanged += (s, e) => busyMeanwhile |= Status.IsBusy;
+            await Status.Update();
+            Assert.True(busyMeanwhile);
             Assert.False(Status.IsBusy);
             Assert.Same(free, Status.AppFromUUID(FreeApp, false));
             Assert.Equal(3, Status.Apps.Count);
