@@ -10,7 +10,7 @@ using Xunit;
 namespace Brimeto.AuthAPI.Tests
 {
     /// <summary>
-    /// Job 1: the licence state of an app from the service's JSON.
+    /// The licence state of an app from the service's JSON.
     /// </summary>
     public class LicenceStateTests
     {

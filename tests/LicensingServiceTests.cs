@@ -9,8 +9,8 @@ using Xunit;
 namespace Brimeto.AuthAPI.Tests
 {
     /// <summary>
-    /// Jobs 3 to 7 against the licensing service stand-in, which test.sh starts and names through
-    /// LICENSING_PORT and LICENSING_OUTBOX.
+    /// Sign-in, the app list, trials, config sync and plug-in registration against the licensing
+    /// service stand-in, which test.sh starts and names through LICENSING_PORT and LICENSING_OUTBOX.
     /// </summary>
     public class LicensingServiceTests
     {

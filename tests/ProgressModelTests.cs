@@ -5,7 +5,7 @@ using Xunit;
 namespace Brimeto.AuthAPI.Tests
 {
     /// <summary>
-    /// Job 8: the progress dialog's model.
+    /// The progress dialog's model.
     /// </summary>
     public class ProgressModelTests
     {

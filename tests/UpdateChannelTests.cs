@@ -5,7 +5,7 @@ using Xunit;
 namespace Brimeto.AuthAPI.Tests
 {
     /// <summary>
-    /// Job 2: the update channel, stored per app name in the registry.
+    /// The update channel, stored per app name in the registry.
     /// </summary>
     public class UpdateChannelTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Brimeto.AuthAPI.Tests
 {
     /// <summary>
-    /// Job 7: plug-in registration against registry keys and a bundle folder the test makes.
+    /// Plug-in registration against registry keys and a bundle folder the test makes.
     /// </summary>
     public class ZwCADUpdaterTests
     {
