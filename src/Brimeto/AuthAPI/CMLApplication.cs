@@ -290,7 +290,7 @@ namespace Brimeto.AuthAPI
                 // This is checked before Progress because a negative DaysLeft also yields
                 // GetInTouch. Without this order, an expired app would show GetInTouch instead of
                 // Unlicensed.
-                if ((DaysLeft < 0))
+                if (DaysLeft < 0)
                 {
                     return ApplicationGUIStatus.Unlicensed;
                 }
@@ -399,7 +399,6 @@ namespace Brimeto.AuthAPI
             get
             {
                 int daysLeft = this.DaysLeft;
-                var packIconKindType = PackIconKind.Number0Circle.GetType();
                 switch (Progress)
                 {
                     case LicenseProgressStatus.GetInTouch:
@@ -423,7 +422,7 @@ namespace Brimeto.AuthAPI
                             {
                                 // Builds the enum member name from the day count. For example, 5
                                 // becomes Number5Circle.
-                                return (PackIconKind)Enum.Parse(packIconKindType, $"Number{daysLeft}Circle");
+                                return (PackIconKind)Enum.Parse(typeof(PackIconKind), $"Number{daysLeft}Circle");
                             }
                             catch
                             {
@@ -436,14 +435,14 @@ namespace Brimeto.AuthAPI
                             if (this.SubscriptionIsOpenEnd)
                                 return PackIconKind.Circle;
 
-                            int maxDaysInSlizeStatus = 180;
+                            int maxDaysInSliceStatus = 180;
 
                             // Maps the remaining days onto one of seven circle slices over a
                             // 180-day window. At 16 days, -128/180 rounds to -1, so the slice is
                             // 7. At 90 days the slice is 4. At 180 days or more the result is 0 or
                             // less and is clamped to 1. Decimal Math.Round uses banker's rounding,
                             // so exact halves go to the even number.
-                            int slice = 8 + (int)Math.Round((-8m * daysLeft) / maxDaysInSlizeStatus);
+                            int slice = 8 + (int)Math.Round((-8m * daysLeft) / maxDaysInSliceStatus);
                             if (slice < 1)
                             {
                                 return PackIconKind.CircleSlice1;
@@ -454,9 +453,9 @@ namespace Brimeto.AuthAPI
                             }
                             try
                             {
-                                return (PackIconKind)Enum.Parse(packIconKindType, $"CircleSlice{slice}");
+                                return (PackIconKind)Enum.Parse(typeof(PackIconKind), $"CircleSlice{slice}");
                             }
-                            catch (Exception ex)
+                            catch
                             {
                                 return PackIconKind.HelpCircle;
                             }
