@@ -8,13 +8,13 @@ namespace Brimeto.AuthAPI.View
     public static class CMLResources
     {
         private static ResourceDictionary _theme = null;
-        private static string _ass = null;
+        private static string _assemblyName = null;
 
         public static string Assembly
         {
             // The executing assembly's name is used in pack URIs, so resources resolve from this
             // library even when it is loaded into another host process.
-            get { if (string.IsNullOrWhiteSpace(_ass)) _ass = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name; return _ass; }
+            get { if (string.IsNullOrWhiteSpace(_assemblyName)) _assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name; return _assemblyName; }
         }
 
         /// <summary>
